@@ -22,6 +22,8 @@ namespace SeldeRo
             // The calibration table is moved in 10 blocks of 10 rows, so a different row count
             // also needs the block loops in get_cal_table and save_cal_table changed.
             calRowsCount = 100;
+            cal0 = new int[calRowsCount, 2];
+            cal1 = new int[calRowsCount, 2];
             max_input_freq = 2300;
             max_input_volt = 20.5;
             max_input_levl = 4096;

@@ -14,6 +14,8 @@ namespace SeldeRo
             port = p;
             PortOpen = true;
             calRowsCount = 500;
+            cal0 = new int[calRowsCount, 2];
+            cal1 = new int[calRowsCount, 2];
             diffMode = false;
             max_input_freq = 0;
             max_input_volt = 0d;

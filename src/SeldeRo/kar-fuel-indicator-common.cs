@@ -77,7 +77,7 @@ namespace SeldeRo
         protected bool PortOpen;
 
         // количество калибровочных точек
-        protected int calRowsCount;
+        public int calRowsCount;
 
         // флаг разности каналов(fli-d - 2 канала с разными настройками)
         protected bool diffMode;
@@ -138,14 +138,17 @@ namespace SeldeRo
         // количество ошибочных чтений
         public int ErrorRead;
 
+        // порог ошибочных чтений, после которого связь считается потерянной
+        public int ErrorReadThreshold = 3;
+
         // адреса 
         public int[] Addrs = new int[2];
 
         // режим
-        public int mode;
+        public byte mode;
 
         // уровень усреднения уровня топлива
-        public int AvrgLevel;
+        public byte AvrgLevel;
 
         /// <summary>
         /// This is stored 1-based here. KAR_FLI_D sends it to the device as TempSource - 1 and adds
@@ -155,6 +158,17 @@ namespace SeldeRo
 
         // второй канал отключен
         public bool Channel2Disable;
+
+        // режим сохранения
+        public byte savemode;
+
+        // таймаут
+        public ushort Timeout;
+
+        // серийный номер, версии прошивки и платы
+        public string serial = "";
+        public string ver_fw = "";
+        public string ver_hw = "";
 
         // данные о стоянках
         public Parking[] parkings = new Parking[1000];
@@ -213,11 +227,29 @@ namespace SeldeRo
             return true;
         }
 
+        //сохранение серийного номера
+        public virtual bool saveSerialNumber(int number)
+        {
+            // Only KAR_FLI_AFD stores a serial number; the base saves nothing.
+            return false;
+        }
+
+        //очистка таблицы калибровки
+        public void ClearCalTable(ref int[,] table)
+        {
+            Array.Clear(table, 0, table.Length);
+        }
+
         //функция проверки таблицы калибровки
         public virtual checkCellTableResult checkCalCellValue(string input, string output)
         {
             // The base result has haveError false and a null errorText.
             return new checkCellTableResult();
         }
+    }
+
+    //Информация о кодах ошибок
+    public class ErrorCodesInfo
+    {
     }
 }

@@ -53,7 +53,7 @@ namespace SeldeRo
                 StreamReader str = new StreamReader(Application.StartupPath + "\\" + mcu.fw_file_name + ".hex");
                 string[] lines;
                 Int32 addr = 0;
-                memory flash = new memory(mcu.WordsInFlashPage, mcu.ByteInFlashWord, mcu.TotalPagesInFlash);
+                memory flash = new memory(mcu.WordsInFlashPage, mcu.ByteInFlashWord, mcu.TotalPagesInFlash, memBlockTypes.FLASH);
 
                 if (UseEncription)
                 {
