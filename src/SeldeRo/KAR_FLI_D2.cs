@@ -113,10 +113,10 @@ namespace SeldeRo
                 while (buff[0] != '$')
                     port.Read(buff, 0, 1);
 
-                while (port.BytesToRead < 5250)
-                {
-                }
-                port.Read(buff, 1, 5250);
+                // A tty buffers at most 4095 bytes, so the rest of the reply is read in a loop; each
+                // Read waits up to the 5 s timeout.
+                for (int got = 0; got < 5250; )
+                    got += port.Read(buff, 1 + got, 5250 - got);
 
                 if (!(buff[0] == '$' && buff[5] == 'd' && buff[6] == '2' && buff[8] == 'r'))
                     return true;
