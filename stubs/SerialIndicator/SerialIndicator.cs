@@ -60,6 +60,7 @@ public class SerialIndicator
     public void Run()
     {
         port.ReadTimeout = 200;
+        port.DiscardInBuffer();
         try
         {
             while (true)
