@@ -82,7 +82,7 @@ public class IndicatorFileTests
     }
 
     [Fact]
-    public void SerialKindsSaveAndOpenTheirFiles()
+    public void EachKindSavesAndOpensItsFile()
     {
         var a = new KAR_FLI_AF(null); Fill(a);
         var a2 = new KAR_FLI_AF(null);
@@ -104,6 +104,14 @@ public class IndicatorFileTests
         AssertSame(e, e2);
         Assert.Equal(e.Addrs, e2.Addrs);
         Assert.Equal(499 * 7, e2.cal1[499, 1]);
+
+        var u = new KAR_FLI_AFD(new StandInHidDevice()); Fill(u);
+        u.savemode = 2;
+        var u2 = new KAR_FLI_AFD(new StandInHidDevice());
+        SaveAndOpen(u, u2);
+        AssertSame(u, u2);
+        Assert.Equal(u.koef_freq, u2.koef_freq);
+        Assert.Equal(2, u2.savemode);
     }
 
     [Fact]
