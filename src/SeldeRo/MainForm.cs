@@ -321,7 +321,8 @@ namespace SeldeRo
 
         private static void SetValue(NumericUpDown box, decimal value)
         {
-            box.Value = Math.Min(Math.Max(value, box.Minimum), box.Maximum);
+            // reading Value first takes in text typed and not yet taken, so that the new value replaces it
+            if (box.Value != value) box.Value = Math.Min(Math.Max(value, box.Minimum), box.Maximum);
         }
 
         private void FIToControls()
