@@ -112,7 +112,8 @@ namespace SeldeRo
         // таблицы калибровки
         public int[,] cal0 = new int[20, 2];
         /// <summary>
-        /// Each table is 20 rows of (input, output) pairs. Column 0 is the input level and column 1
+        /// Each table is calRowsCount rows of (input, output) pairs: 20 here, and KAR_FLI_D2 and
+        /// KAR_FLI_AFD make their own longer tables. Column 0 is the input level and column 1
         /// is the output fuel value. Row index i matches calibration point i in the device
         /// protocol.
         /// </summary>
