@@ -71,7 +71,7 @@ public class IndicatorFileTests
         }
     }
 
-    static void AssertSame(FuelIndicator a, FuelIndicator b)
+    internal static void AssertSame(FuelIndicator a, FuelIndicator b)
     {
         Assert.Equal(a.mode, b.mode);
         Assert.Equal(a.AvrgLevel, b.AvrgLevel);

@@ -120,11 +120,7 @@ public class SerialIndicatorTests
 
             FuelIndicator read = pair.Indicator(kind);
             Assert.False(read.GetSettings());
-            Assert.Equal(fi.cal0, read.cal0);
-            Assert.Equal(fi.fuelTank, read.fuelTank);
-            Assert.Equal(fi.fuelAlert, read.fuelAlert);
-            Assert.Equal(fi.mode, read.mode);
-            Assert.Equal(fi.AvrgLevel, read.AvrgLevel);
+            IndicatorFileTests.AssertSame(fi, read);
         }
     }
 
