@@ -8,6 +8,7 @@ using System;
 using System.Globalization;
 using System.IO.Ports;
 using System.Text;
+using System.Threading;
 
 public class SerialIndicator
 {
@@ -26,6 +27,8 @@ public class SerialIndicator
     public int CorruptPage = -1;
     // when true, "$kar-v" and "$kar-r" get a reply that cannot be parsed (D2 settings: a bad CRC)
     public bool Malformed;
+    // set once Run has dropped the input sent before it: what comes after is answered
+    public readonly ManualResetEvent Ready = new ManualResetEvent(false);
 
     int rows { get { return kind == "D2" ? 500 : 20; } }
     int inputMax { get { return kind == "A" ? (Mode == 0 ? 10500 : 2300) : 4096; } }
@@ -61,6 +64,7 @@ public class SerialIndicator
     {
         port.ReadTimeout = 200;
         port.DiscardInBuffer();
+        Ready.Set();
         try
         {
             while (true)

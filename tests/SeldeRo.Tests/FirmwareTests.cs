@@ -50,10 +50,30 @@ public class FirmwareTests : IDisposable
             File.Copy(Path.Combine(testDir, "firmware", name + ext), Path.Combine(Application.StartupPath, name + ext), true);
     }
 
-    static mcuProgrammResult Run(mcuProgrammer prog)
+    // runs the worker's progress and completion in turn on the worker's thread, and tells when
+    // the run is over
+    class InOrderContext : SynchronizationContext
+    {
+        public readonly ManualResetEvent Done = new ManualResetEvent(false);
+        public override void Post(SendOrPostCallback d, object state) { d(state); }
+        public override void OperationCompleted() { Done.Set(); }
+    }
+
+    static mcuProgrammResult Run(mcuProgrammerCOM prog)
+    {
+        var context = new InOrderContext();
+        SynchronizationContext before = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(context);
+        try { prog.start(); }
+        finally { SynchronizationContext.SetSynchronizationContext(before); }
+        Assert.True(context.Done.WaitOne(60000));
+        return prog.result;
+    }
+
+    // mcuProgrammerFlip.start runs to its end before it returns
+    static mcuProgrammResult Run(mcuProgrammerFlip prog)
     {
         prog.start();
-        for (int i = 0; i < 600 && !prog.result.Success && !prog.result.Error; i++) Thread.Sleep(100);
         return prog.result;
     }
 

@@ -37,6 +37,7 @@ public sealed class PtyPair : IDisposable
     {
         thread = new Thread(Device.Run) { IsBackground = true };
         thread.Start();
+        Device.Ready.WaitOne();
         return this;
     }
 
