@@ -174,7 +174,7 @@ namespace SeldeRo
             this.Freq1.Text = "Частота:";
             this.Volt1.Location = new System.Drawing.Point(12, 350);
             this.Volt1.Name = "Volt1";
-            this.Volt1.Size = new System.Drawing.Size(108, 16);
+            this.Volt1.Size = new System.Drawing.Size(110, 16);
             this.Volt1.Text = "Напряжение:";
             this.Temp1.Location = new System.Drawing.Point(12, 368);
             this.Temp1.Name = "Temp1";
@@ -186,7 +186,7 @@ namespace SeldeRo
             this.Freq2.Text = "Частота:";
             this.Volt2.Location = new System.Drawing.Point(122, 350);
             this.Volt2.Name = "Volt2";
-            this.Volt2.Size = new System.Drawing.Size(108, 16);
+            this.Volt2.Size = new System.Drawing.Size(113, 16);
             this.Volt2.Text = "Напряжение:";
             this.Temp2.Location = new System.Drawing.Point(122, 368);
             this.Temp2.Name = "Temp2";

@@ -115,6 +115,8 @@ namespace SeldeRo
             foreach (int t in FI.support_tempsensors) TempSourceBox.Items.Add(t);
             SaveModeBox.Items.Clear();
             foreach (int s in FI.support_savemodes) SaveModeBox.Items.Add(s);
+            AvrgLevelBox.Maximum = FI.max_avrg_level;
+            for (int i = 0; i < 2; i++) TankVolumes[i].Maximum = FuelAlerts[i].Maximum = FI.max_ouput_fuel;
 
             SetConnected(true);
             ReadSettings_Click(null, null);
@@ -321,8 +323,18 @@ namespace SeldeRo
 
         private static void SetValue(NumericUpDown box, decimal value)
         {
-            // reading Value first takes in text typed and not yet taken, so that the new value replaces it
-            if (box.Value != value) box.Value = Math.Min(Math.Max(value, box.Minimum), box.Maximum);
+            value = Math.Min(Math.Max(value, box.Minimum), box.Maximum);
+            // the text first: Mono's box can show typed text that its Value never took
+            box.Text = value.ToString("F" + box.DecimalPlaces);
+            box.Value = value;
+        }
+
+        // what the box shows, within its range: Mono's box can leave a one-key edit out of its Value
+        private static decimal GetValue(NumericUpDown box)
+        {
+            decimal value;
+            SetValue(box, decimal.TryParse(box.Text, out value) ? value : box.Value);
+            return box.Value;
         }
 
         private void FIToControls()
@@ -364,17 +376,17 @@ namespace SeldeRo
             }
 
             if (ModeBox.SelectedItem != null) FI.mode = (byte)(int)ModeBox.SelectedItem;
-            FI.AvrgLevel = (byte)AvrgLevelBox.Value;
+            FI.AvrgLevel = (byte)GetValue(AvrgLevelBox);
             if (TempSourceBox.SelectedItem != null) FI.TempSource = (int)TempSourceBox.SelectedItem;
             if (SaveModeBox.SelectedItem != null) FI.savemode = (byte)(int)SaveModeBox.SelectedItem;
             FI.Channel2Disable = Channel2DisableBox.Checked;
             for (int i = 0; i < 2; i++)
             {
-                FI.fuelTank[i] = (int)TankVolumes[i].Value;
-                FI.fuelAlert[i] = (int)FuelAlerts[i].Value;
-                FI.Addrs[i] = (int)Addresses[i].Value;
-                FI.koef_anal[i] = (float)KoefAnals[i].Value;
-                FI.koef_freq[i] = (float)KoefFreqs[i].Value;
+                FI.fuelTank[i] = (int)GetValue(TankVolumes[i]);
+                FI.fuelAlert[i] = (int)GetValue(FuelAlerts[i]);
+                FI.Addrs[i] = (int)GetValue(Addresses[i]);
+                FI.koef_anal[i] = (float)GetValue(KoefAnals[i]);
+                FI.koef_freq[i] = (float)GetValue(KoefFreqs[i]);
             }
         }
 

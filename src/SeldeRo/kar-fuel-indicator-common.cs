@@ -92,10 +92,10 @@ namespace SeldeRo
         protected int max_input_levl;
 
         //максимальное значение выходного топлива
-        protected int max_ouput_fuel;
+        public int max_ouput_fuel;
 
         //максимальное значение уровня усреднения
-        protected int max_avrg_level;
+        public int max_avrg_level;
 
         //поддерживаемые режимы
         public int[] support_modes;

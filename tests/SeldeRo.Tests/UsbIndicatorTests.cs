@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -113,6 +114,41 @@ public class UsbIndicatorTests
         finally
         {
             File.Delete(file);
+        }
+    }
+
+    static Control Find(Form form, string name)
+    {
+        return form.Controls.Find(name, true).Single();
+    }
+
+    // A key typed into a number box changes the text of the box's own text box.
+    [Fact]
+    public void NumberTypedAfterAWriteIsWhatTheNextWriteSends()
+    {
+        var list = new StandInDeviceList();
+        using (var form = new MainForm(list))
+        using (var closer = new Timer { Interval = 100 })
+        {
+            // the window's message boxes are answered as they come
+            closer.Tick += (s, e) => { foreach (Form open in Application.OpenForms.Cast<Form>().ToArray()) if (open != form) open.Close(); };
+            closer.Start();
+            form.Show();
+            ((ComboBox)Find(form, "DeviceType")).SelectedIndex = 3;
+            ((Button)Find(form, "Connect")).PerformClick();
+            var box = (NumericUpDown)Find(form, "AvrgLevelBox");
+            TextBox text = box.Controls.OfType<TextBox>().Single();
+            var write = (Button)Find(form, "WriteSettings");
+
+            text.Text = "5";
+            write.PerformClick();
+            Assert.Equal(5, list.Device.Settings[0x01]);
+            text.Text = "7";
+            write.PerformClick();
+            Assert.Equal(7, list.Device.Settings[0x01]);
+            text.Text = "50";
+            write.PerformClick();
+            Assert.Equal(30, list.Device.Settings[0x01]);
         }
     }
 }
