@@ -29,10 +29,13 @@ public class CalTable
     public bool optimize(int channel, ref int[] x1, ref int[] y1)
     {
         int del_index;
-        // Already short enough: copied into the fixed table, leaving trailing slots at zero, and
-        // Accuracy is not updated.
+        // Already short enough: copied into the fixed table, trailing slots cleared to zero, and
+        // no row removed, so Accuracy is 0.
         if (x[channel].Length >= x1.Length)
         {
+            Array.Clear(x[channel], 0, x[channel].Length);
+            Array.Clear(y[channel], 0, y[channel].Length);
+            Accuracy[channel] = 0;
             Array.Copy(x1, 0, x[channel], 0, x1.Length);
             Array.Copy(y1, 0, y[channel], 0, y1.Length);
             return true;

@@ -47,16 +47,18 @@ public class VerticalProgressBar : System.Windows.Forms.ProgressBar
         rec.Height = this.Maximum != 0 ? (int)((rec.Height - topOffset) * ((double)this.Value / Maximum)) : 0;
         rec.Width = rec.Width - 2;
 
-        e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(250, 221, 239, 135)), 1, this.ClientRectangle.Height - rec.Height + 1, rec.Width, rec.Height - 2);
+        SolidBrush brush = new SolidBrush(Color.FromArgb(250, 221, 239, 135));
+        Pen pen = new Pen(Brushes.Gray, 2);
+        e.Graphics.FillRectangle(brush, 1, this.ClientRectangle.Height - rec.Height + 1, rec.Width, rec.Height - 2);
 
-        e.Graphics.DrawLine(new Pen(Brushes.Gray, 2), 1, topOffset, 1, this.ClientRectangle.Height);
-        e.Graphics.DrawLine(new Pen(Brushes.Gray, 2), this.ClientRectangle.Width - 1, topOffset, this.ClientRectangle.Width - 1, this.ClientRectangle.Height);
-        e.Graphics.DrawLine(new Pen(Brushes.Gray, 2), 0, topOffset, this.ClientRectangle.Width, topOffset);
+        e.Graphics.DrawLine(pen, 1, topOffset, 1, this.ClientRectangle.Height);
+        e.Graphics.DrawLine(pen, this.ClientRectangle.Width - 1, topOffset, this.ClientRectangle.Width - 1, this.ClientRectangle.Height);
+        e.Graphics.DrawLine(pen, 0, topOffset, this.ClientRectangle.Width, topOffset);
 
         if (dutImg != null)
             e.Graphics.DrawImage(dutImg, 45, 0, dutImg.Width, dutImg.Height);
             
-        e.Graphics.DrawLine(new Pen(Brushes.Gray, 2), 0, this.ClientRectangle.Height - 1, this.ClientRectangle.Width - 1, this.ClientRectangle.Height - 1);
+        e.Graphics.DrawLine(pen, 0, this.ClientRectangle.Height - 1, this.ClientRectangle.Width - 1, this.ClientRectangle.Height - 1);
 
         Font fnt = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular);
 
@@ -68,6 +70,10 @@ public class VerticalProgressBar : System.Windows.Forms.ProgressBar
                              , Brushes.Black
                              , 3
                              , textY);
+
+        fnt.Dispose();
+        pen.Dispose();
+        brush.Dispose();
     }
 
 }

@@ -179,6 +179,11 @@ namespace SeldeRo
                         temp_value[1] = Convert.ToInt16(answ.Substring(38, 4));
 
                     }
+                    else
+                    {
+                        ErrorRead++;
+                        return true;
+                    }
 
                 }
                 catch
@@ -402,10 +407,8 @@ namespace SeldeRo
             fuelAlert[1] = 1000;
             mode = 1;
 
-            // The defaults are pushed to the device, but the result of SaveSettings is ignored.
-            // This method always reports success.
-            SaveSettings();
-            return true;
+            // The defaults are pushed to the device; true means they were written.
+            return !SaveSettings();
         }
 
         public override bool GetSettings()
@@ -497,6 +500,7 @@ namespace SeldeRo
                 }
                 catch
                 {
+                    port.ReadTimeout = 500;
                     return true;
                 }
                 return false;

@@ -41,8 +41,7 @@ namespace SeldeRo
 
 
             hid = (HidDevice)USBDevice;
-            hid.TryOpen(out hid_stream);
-            PortOpen = true;
+            PortOpen = hid.TryOpen(out hid_stream);
             ErrorReadThreshold = 1;
         }
 
@@ -221,7 +220,7 @@ namespace SeldeRo
                 }
                 else if (mode == 0)
                 {
-                    volt_value[0] = (cmd[0x11] << 8) + cmd[0x12];
+                    volt_value[0] = (cmd[0x0d] << 8) + cmd[0x0e];
                     volt_value[0] /= 1000;
                 }
                 else
@@ -259,7 +258,7 @@ namespace SeldeRo
                 }
                 else if (mode == 0)
                 {
-                    volt_value[1] = (cmd[0x25] << 8) + cmd[0x26];
+                    volt_value[1] = (cmd[0x21] << 8) + cmd[0x22];
                     volt_value[1] /= 1000;
                 }
                 else
@@ -359,10 +358,12 @@ namespace SeldeRo
 
         /// <summary>
         /// Sends the serial number big-endian in bytes 2..5; for example, 0x01020304 is sent as 01
-        /// 02 03 04. The reply is read but not checked.
+        /// 02 03 04. The reply is read but not checked; a device that could not be opened gives
+        /// true.
         /// </summary>
         public override Boolean saveSerialNumber( int number)
         {
+            if (!PortOpen) return true;
             Boolean ret = false;
             var cmd = new byte[65];
             cmd[0x01] = (byte)ControlCodesFLI.SERIAL_NUMBER;
@@ -546,7 +547,7 @@ namespace SeldeRo
         /// <summary>
         /// Loads defaults from kar-fli-afd-default.fli next to the executable if that file exists,
         /// otherwise uses the built-in values. In both cases it then writes the defaults to the
-        /// device and returns true whatever the write result.
+        /// device and returns true when the write succeeded, false when it failed.
         /// </summary>
         public override Boolean saveDefaultSettings()
         {
@@ -595,8 +596,7 @@ namespace SeldeRo
 
                 diffMode = false;
             }
-            SaveSettings();
-            return true;
+            return !SaveSettings();
         }
 
         /// <summary>

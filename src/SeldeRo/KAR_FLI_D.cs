@@ -197,6 +197,12 @@ namespace SeldeRo
                     temp_value[0] = Convert.ToInt16(answer.Substring(33, 4));
                     temp_value[1] = Convert.ToInt16(answer.Substring(38, 4));
                 }
+                else
+                {
+                    // A reply that matches neither prefix is a failed read.
+                    ErrorRead++;
+                    return true;
+                }
             }
             catch
             {
@@ -205,8 +211,6 @@ namespace SeldeRo
                 ErrorRead++;
                 return true;
             }
-            // Any reply that does not match either prefix still counts as a success and clears the
-            // error count.
             ErrorRead = 0;
             return false;
         }
@@ -376,8 +380,8 @@ namespace SeldeRo
         }
 
         /// <summary>
-        /// Resets the tables and settings in memory and then writes them to the device. A failed
-        /// write is not reported, because this always returns true.
+        /// Resets the tables and settings in memory and then writes them to the device. Returns
+        /// true when the write succeeded and false when it failed.
         /// </summary>
         public override bool saveDefaultSettings()
         {
@@ -401,9 +405,7 @@ namespace SeldeRo
             mode = 2;
             TempSource = 1;
 
-            SaveSettings();
-
-            return true;
+            return !SaveSettings();
         }
 
         /// <summary>
@@ -496,6 +498,7 @@ namespace SeldeRo
             }
             catch
             {
+                port.ReadTimeout = 500;
                 return true;
             }
             return false;

@@ -65,7 +65,7 @@ namespace SeldeRo
                 port.WriteLine("$kar-v#");
                 string answer = port.ReadLine();
                 // Fields are fixed-width at 10, 16, 22, 28 (5 digits) and 34, 39 (4 chars). A
-                // reply with another header leaves the values unchanged yet counts as success.
+                // reply with another header leaves the values unchanged and counts as a failure.
                 if (answer[0] == '$' && answer[5] == 'd' && answer[6] == '2' && answer[8] == 'v')
                 {
                     fuel[0] = Convert.ToInt32(answer.Substring(10, 5));
@@ -74,6 +74,11 @@ namespace SeldeRo
                     freq_value[1] = Convert.ToInt32(answer.Substring(28, 5));
                     temp_value[0] = Convert.ToInt16(answer.Substring(34, 4));
                     temp_value[1] = Convert.ToInt16(answer.Substring(39, 4));
+                }
+                else
+                {
+                    ErrorRead++;
+                    return true;
                 }
             }
             catch
@@ -170,6 +175,10 @@ namespace SeldeRo
             catch
             {
                 return true;
+            }
+            finally
+            {
+                port.ReadTimeout = 300;
             }
 
             return false;
@@ -273,13 +282,14 @@ namespace SeldeRo
                     }
 
                     bool ok = false;
-                    // At most two tries per block. The 200 ms sleep sits in the for-iterator, so
-                    // it also runs after a success: 100 blocks take at least 20 s.
+                    // At most two tries per block; a read timeout fails the try. The 200 ms sleep
+                    // sits in the for-iterator, so it also runs after a success: 100 blocks take
+                    // at least 20 s.
                     for (int attempt = 1; !ok && attempt < 3; attempt++, System.Threading.Thread.Sleep(200))
-                        ok = programmBlock(ch, blk, block);
+                        try { ok = programmBlock(ch, blk, block); } catch { ok = false; }
 
                     if (!ok)
-                        return false;
+                        return true;
                 }
             }
 
@@ -289,7 +299,7 @@ namespace SeldeRo
 
         /// <summary>
         /// Clears both tables and sets row 1 to (4096, 4096), a two-point line over the full level
-        /// range, then writes to the device at once; the result of SaveSettings is ignored.
+        /// range, then writes to the device at once; returns true when the write succeeded.
         /// </summary>
         public override bool saveDefaultSettings()
         {
@@ -312,8 +322,7 @@ namespace SeldeRo
             fuelAlert[0] = fuelAlert[1] = 1000;
             mode = 2;
             TempSource = 1;
-            SaveSettings();
-            return true;
+            return !SaveSettings();
         }
 
         /// <summary>

@@ -182,7 +182,7 @@ namespace SeldeRo
         {
             try
             {
-                FI.saveDefaultSettings();
+                if (!FI.saveDefaultSettings()) MessageBox.Show("Ошибка записи настроек");
             }
             catch
             {

@@ -50,7 +50,8 @@ namespace SeldeRo
 
             try
             {
-                StreamReader str = new StreamReader(Application.StartupPath + "\\" + mcu.fw_file_name + ".hex");
+                string text;
+                using (StreamReader str = new StreamReader(Application.StartupPath + "\\" + mcu.fw_file_name + ".hex")) text = str.ReadToEnd();
                 string[] lines;
                 Int32 addr = 0;
                 memory flash = new memory(mcu.WordsInFlashPage, mcu.ByteInFlashWord, mcu.TotalPagesInFlash, memBlockTypes.FLASH);
@@ -58,14 +59,14 @@ namespace SeldeRo
                 if (UseEncription)
                 {
                     BlowFishCS.BlowFish bf = new BlowFishCS.BlowFish(ENC_KEY);
-                    this.decrypt_flash = bf.Decrypt_CBC(str.ReadToEnd());
+                    this.decrypt_flash = bf.Decrypt_CBC(text);
                    // Splitting on '\n' leaves a '\r' on CRLF lines; it is never read because
                    // parsing stops at char 9 + 2×length.
                    lines = this.decrypt_flash.Split('\n');
                 }
                 else
                 {
-                    lines = str.ReadToEnd().Split('\n');
+                    lines = text.Split('\n');
                 }
                
 
@@ -119,7 +120,8 @@ namespace SeldeRo
 
             try
             {
-                StreamReader str = new StreamReader(Application.StartupPath + "\\" + mcu.fw_file_name + ".eep");
+                string text;
+                using (StreamReader str = new StreamReader(Application.StartupPath + "\\" + mcu.fw_file_name + ".eep")) text = str.ReadToEnd();
                 string[] lines;
                 Int32 addr = 0;
                 memory eeprom = new memory(mcu.WordsInFlashPage, mcu.ByteInFlashWord, mcu.TotalPagesInFlash, 1);
@@ -128,12 +130,12 @@ namespace SeldeRo
                 if (UseEncription)
                 {
                     BlowFishCS.BlowFish bf = new BlowFishCS.BlowFish(ENC_KEY);
-                    this.decrypt_eep = bf.Decrypt_CBC(str.ReadToEnd());
+                    this.decrypt_eep = bf.Decrypt_CBC(text);
                     lines = this.decrypt_eep.Split('\n');
                 }
                 else
                 {
-                    lines = str.ReadToEnd().Split('\n');
+                    lines = text.Split('\n');
                 }
                
 
@@ -257,7 +259,10 @@ namespace SeldeRo
             dfucmd.WaitForExit();
 
             if (dfucmd.ExitCode != 0)
+            {
+                File.Delete(tFile);
                 return false;
+            }
 
             dfucmd.StartInfo.Arguments = "atxmega32a4u flash --suppress-bootloader-mem \"" + tFile + "\"";
             // Reusing the Process object with new Arguments starts a separate process each time.
@@ -439,7 +444,7 @@ namespace SeldeRo
 
         public override bool stop()
         {
-
+            if (hid_stream != null) hid_stream.Close();
             return true;
         }
 

@@ -140,7 +140,7 @@ namespace SeldeRo
         /// <summary>
         /// Runs on the worker thread. The order matters: device type before erase, erase before
         /// writing flash, and reset only after both memories are written and verified. The first
-        /// failing step ends the run with its message in result.
+        /// failing step closes the port and ends the run with its message in result.
         /// </summary>
         public void do_sync(System.Object sender, DoWorkEventArgs e)
         {
@@ -165,6 +165,7 @@ namespace SeldeRo
                 result.Error = true;
                 result.ErrorText = "Невозможно определить тип устройства";
                 e.Result = result;
+                _prog_ClosePort();
                 return;
             }
             else
@@ -175,6 +176,7 @@ namespace SeldeRo
                     result.Error = true;
                     result.ErrorText = "Невозможно открыть файл с eeprom";
                     e.Result = result;
+                    _prog_ClosePort();
                     return;
                 }
 
@@ -184,6 +186,7 @@ namespace SeldeRo
                     result.Error = true;
                     result.ErrorText = "Невозможно открыть файл с flash";
                     e.Result = result;
+                    _prog_ClosePort();
                     return;
                 }
 
@@ -193,6 +196,7 @@ namespace SeldeRo
                     result.Error = true;
                     result.ErrorText = "Невозможно установить тип устройства";
                     e.Result = result;
+                    _prog_ClosePort();
                     return;
 
                 }
@@ -203,6 +207,7 @@ namespace SeldeRo
                     result.Error = true;
                     result.ErrorText = "Ошибка при очистке устройства";
                     e.Result = result;
+                    _prog_ClosePort();
                     return;
 
                 }
@@ -214,6 +219,7 @@ namespace SeldeRo
                     result.Success = false;
                     result.Error = true;
                     e.Result = result;
+                    _prog_ClosePort();
                     return;
 
                 }
@@ -223,6 +229,7 @@ namespace SeldeRo
                     result.Success = false;
                     result.Error = true;
                     e.Result = result;
+                    _prog_ClosePort();
                     return;
                 }
 
@@ -232,6 +239,7 @@ namespace SeldeRo
                     result.Error = true;
                     result.ErrorText = "Ошибка при сбросе устройства";
                     e.Result = result;
+                    _prog_ClosePort();
                     return;
 
                 }
@@ -455,7 +463,7 @@ namespace SeldeRo
                 {
                     byte[] temp = new byte[2];
 
-                    _prog_set_address(mcu.WordsInFlashPage * PageNumber);
+                    if (_prog_set_address(mcu.WordsInFlashPage * PageNumber)) return new byte[mcu.WordsInFlashPage * mcu.ByteInFlashWord];
                 
                     port.ReadExisting();
 

@@ -40,7 +40,7 @@ namespace SeldeRo
                 // With no resolver, DTDs and external entities referenced by the file are not
                 // fetched.
                 xd.XmlResolver = null;
-                xd.Load(sr);
+                using (sr) xd.Load(sr);
 
                 CT = new CalTable(FI.calRowsCount);
                 CT.loadOmnicommLLSMonitorXML(xd);

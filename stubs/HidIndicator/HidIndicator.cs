@@ -119,9 +119,6 @@ public class StandInHidDevice : HidDevice
                         payload[0x19] = 21;
                     else
                     {
-                        // the settings reply has the voltage where the frequency stands in mode 0
-                        if (Settings[0] == 0)
-                            for (int at = 0x11; at <= 0x25; at += 0x14) { payload[at] = payload[at - 4]; payload[at + 1] = payload[at - 3]; }
                         payload[0x1a] = 21;
                         for (int i = 0; i < 4; i++) payload[0x2d + i] = (byte)(Serial >> (24 - 8 * i));
                     }

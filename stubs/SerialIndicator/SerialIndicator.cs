@@ -27,6 +27,8 @@ public class SerialIndicator
     public int CorruptPage = -1;
     // when true, "$kar-v" and "$kar-r" get a reply that cannot be parsed (D2 settings: a bad CRC)
     public bool Malformed;
+    // when true, D2 calibration blocks are taken in but get no answer
+    public bool SilentBlocks;
     // set once Run has dropped the input sent before it: what comes after is answered
     public readonly ManualResetEvent Ready = new ManualResetEvent(false);
 
@@ -145,7 +147,7 @@ public class SerialIndicator
         if (kind == "D2" && (cmd == '0' || cmd == '1'))
         {
             byte[] packet = ReadBytes(54);
-            WriteBlock(cmd - '0', packet);
+            if (!SilentBlocks) WriteBlock(cmd - '0', packet);
             return;
         }
         string args = ReadLine();

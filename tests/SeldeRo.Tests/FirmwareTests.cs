@@ -19,15 +19,11 @@ public class FirmwareTests : IDisposable
     static readonly string testDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
     static readonly string[] files = { "kar-fli-a.hex", "kar-fli-d2.hex", "kar-fli-d2.eep", "kar-fli-afd.hex", "dfu-programmer.exe" };
 
-    // the programmer leaves its readers open: they are collected before the files beside the
-    // exe (the test host's) are replaced or removed
     readonly string folder = Environment.CurrentDirectory;
 
     public void Dispose()
     {
         Environment.CurrentDirectory = folder;
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
         foreach (string file in files) File.Delete(Path.Combine(Application.StartupPath, file));
     }
 
@@ -44,8 +40,6 @@ public class FirmwareTests : IDisposable
 
     static void PutSample(string name)
     {
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
         foreach (string ext in new[] { ".hex", ".eep" })
             File.Copy(Path.Combine(testDir, "firmware", name + ext), Path.Combine(Application.StartupPath, name + ext), true);
     }
@@ -104,11 +98,13 @@ public class FirmwareTests : IDisposable
         using (var pair = new PtyPair("D2", true).Start())
         {
             pair.Device.CorruptPage = 3;
-            mcuProgrammResult result = Run(new mcuProgrammerCOM(new SerialPort(pair.PortName, 19200)));
+            var port = new SerialPort(pair.PortName, 19200);
+            mcuProgrammResult result = Run(new mcuProgrammerCOM(port));
 
             Assert.True(result.Error);
             Assert.False(result.Success);
             Assert.Equal("E:VerifyPage4", result.ErrorText);
+            Assert.False(port.IsOpen);
         }
     }
 
@@ -158,8 +154,6 @@ public class FirmwareTests : IDisposable
         Assert.True(result.Success, result.ErrorText);
         Assert.Equal("Успешно", result.ErrorText);
 
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
         PutEncrypted("kar-fli-afd.hex", ":0400000001020304F3\r\n:00000001FF\r\n");
         result = Run(new mcuProgrammerFlip(new USBDeviceInfo("1", "USB\\VID_03EB", "ATxmega32A4U")));
         Assert.True(result.Error);

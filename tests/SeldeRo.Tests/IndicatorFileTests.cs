@@ -37,6 +37,14 @@ public class IndicatorFileTests
         Assert.Equal(new[] { 0, 50, 4000, 0 }, new[] { ct.x[1][0], ct.x[1][1], ct.x[1][2], ct.x[1][3] });
         Assert.Equal(10, ct.y[1][1]);
         Assert.Equal(0, ct.Accuracy[1]);
+
+        // a shorter table loaded next leaves nothing of the first one
+        var shorter = new XmlDocument();
+        shorter.LoadXml("<tns:vehicle xmlns:tns=\"urn:lls\"><sensor number=\"0\"><value code=\"0\">0</value><value code=\"50\">105</value></sensor></tns:vehicle>");
+        Assert.True(ct.loadOmnicommLLSMonitorXML(shorter));
+        Assert.Equal(new[] { 0, 50, 0 }, new[] { ct.x[0][0], ct.x[0][1], ct.x[0][2] });
+        Assert.Equal(0, ct.y[0][19]);
+        Assert.Equal(0, ct.Accuracy[0]);
     }
 
     // The main window's save and open: saveToXML, a declaration before the root, a .fli file,

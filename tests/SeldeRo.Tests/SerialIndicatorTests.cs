@@ -103,6 +103,13 @@ public class SerialIndicatorTests
                 Assert.Equal(7, read.Addrs[1]);
                 Assert.Equal(2, read.TempSource);
             }
+
+            // a D2 block that gets no answer fails the write
+            if (kind == "D2")
+            {
+                pair.Device.SilentBlocks = true;
+                Assert.True(fi.SaveSettings());
+            }
         }
     }
 

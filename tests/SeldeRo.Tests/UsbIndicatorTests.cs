@@ -37,6 +37,12 @@ public class UsbIndicatorTests
         Assert.False(fi.getFuel());
         Assert.Equal(-1, fi.freq_value[0]);
         Assert.InRange(fi.volt_value[0] + fi.volt_value[1], 20.4f, 20.6f);
+
+        // the settings read takes the voltages from the same fields
+        device.Settings[0x00] = 0;
+        fi.volt_value = new float[2];
+        Assert.False(fi.GetSettings());
+        Assert.InRange(fi.volt_value[0] + fi.volt_value[1], 20.4f, 20.6f);
     }
 
     [Fact]
@@ -72,14 +78,26 @@ public class UsbIndicatorTests
         Assert.Equal("305419896", read.serial);
     }
 
+    class UnopenableDevice : StandInHidDevice
+    {
+        protected override DeviceStream OpenDeviceDirectly(OpenConfiguration openConfig)
+        {
+            throw new IOException();
+        }
+    }
+
     [Fact]
-    public void BadReplyCrcIsAFailure()
+    public void BadReplyCrcOrUnopenedDeviceIsAFailure()
     {
         StandInHidDevice device;
         var fi = Connect(out device);
         device.BadCrc = true;
         Assert.True(fi.getFuel());
         Assert.True(fi.GetSettings());
+
+        var unopened = new KAR_FLI_AFD(new UnopenableDevice());
+        Assert.True(unopened.getFuel());
+        Assert.True(unopened.saveSerialNumber(5));
     }
 
     [Fact]
