@@ -286,23 +286,23 @@ namespace SeldeRo
                 str = "$kar-w,";
                 for (int j = 0; j < 2; j++)
                 {
-                    int kanal_ochka = fuelTank[j];
+                    int value = fuelTank[j];
 
-                    str += ((kanal_ochka / 1000) % 10).ToString();
-                    str += ((kanal_ochka / 100) % 10).ToString();
-                    str += ((kanal_ochka / 10) % 10).ToString();
-                    str += ((kanal_ochka / 1) % 10).ToString();
+                    str += ((value / 1000) % 10).ToString();
+                    str += ((value / 100) % 10).ToString();
+                    str += ((value / 10) % 10).ToString();
+                    str += ((value / 1) % 10).ToString();
 
                     str += ",";
                 }
                 for (int j = 0; j < 2; j++)
                 {
-                    int kanal_ochka = fuelAlert[j];
+                    int value = fuelAlert[j];
 
-                    str += ((kanal_ochka / 1000) % 10).ToString();
-                    str += ((kanal_ochka / 100) % 10).ToString();
-                    str += ((kanal_ochka / 10) % 10).ToString();
-                    str += ((kanal_ochka / 1) % 10).ToString();
+                    str += ((value / 1000) % 10).ToString();
+                    str += ((value / 100) % 10).ToString();
+                    str += ((value / 10) % 10).ToString();
+                    str += ((value / 1) % 10).ToString();
 
                     str += ",";
                 }
@@ -424,30 +424,30 @@ namespace SeldeRo
 
                 try
                 {
-                    string shange = port.ReadLine();
+                    string answ = port.ReadLine();
                     port.ReadTimeout = 500;
-                    if (((shange[0] == '$') && (shange[5] == 'r')))
+                    if (((answ[0] == '$') && (answ[5] == 'r')))
                     {
                         // en-US is used so that '.' is parsed as the decimal separator, whatever
                         // the culture of the PC.
-                        koef_anal[0] = Convert.ToSingle(shange.Substring(7, 6), new System.Globalization.CultureInfo("en-US"));
-                        koef_anal[1] = Convert.ToSingle(shange.Substring(14, 6), new System.Globalization.CultureInfo("en-US"));
+                        koef_anal[0] = Convert.ToSingle(answ.Substring(7, 6), new System.Globalization.CultureInfo("en-US"));
+                        koef_anal[1] = Convert.ToSingle(answ.Substring(14, 6), new System.Globalization.CultureInfo("en-US"));
 
-                        koef_freq[0] = Convert.ToSingle(shange.Substring(21, 6), new System.Globalization.CultureInfo("en-US"));
-                        koef_freq[1] = Convert.ToSingle(shange.Substring(28, 6), new System.Globalization.CultureInfo("en-US"));
+                        koef_freq[0] = Convert.ToSingle(answ.Substring(21, 6), new System.Globalization.CultureInfo("en-US"));
+                        koef_freq[1] = Convert.ToSingle(answ.Substring(28, 6), new System.Globalization.CultureInfo("en-US"));
 
-                        fuelTank[0] = Convert.ToInt16(shange.Substring(35, 4));
-                        fuelTank[1] = Convert.ToInt16(shange.Substring(40, 4));
-                        fuelAlert[0] = Convert.ToInt16(shange.Substring(45, 4));
-                        fuelAlert[1] = Convert.ToInt16(shange.Substring(50, 4));
+                        fuelTank[0] = Convert.ToInt16(answ.Substring(35, 4));
+                        fuelTank[1] = Convert.ToInt16(answ.Substring(40, 4));
+                        fuelAlert[0] = Convert.ToInt16(answ.Substring(45, 4));
+                        fuelAlert[1] = Convert.ToInt16(answ.Substring(50, 4));
                         for (int i = 0; i < 20; i++)
                         {
 
                             // Each calibration row takes 12 characters: 5 digits, a separator, 5
                             // digits, and another separator. Channel 0 starts at 55, so channel 1
                             // starts at 55 + 20 * 12 = 295, and mode follows at 295 + 240 = 535.
-                            cal0[i, 0] = Convert.ToInt16(shange.Substring(55 + i * 12, 5));
-                            cal0[i, 1] = Convert.ToInt16(shange.Substring(61 + i * 12, 5));
+                            cal0[i, 0] = Convert.ToInt16(answ.Substring(55 + i * 12, 5));
+                            cal0[i, 1] = Convert.ToInt16(answ.Substring(61 + i * 12, 5));
 
 
 
@@ -455,44 +455,44 @@ namespace SeldeRo
                         for (int i = 0; i < 20; i++)
                         {
 
-                            cal1[i, 0] = Convert.ToInt16(shange.Substring(295 + i * 12, 5));
-                            cal1[i, 1] = Convert.ToInt16(shange.Substring(301 + i * 12, 5));
+                            cal1[i, 0] = Convert.ToInt16(answ.Substring(295 + i * 12, 5));
+                            cal1[i, 1] = Convert.ToInt16(answ.Substring(301 + i * 12, 5));
 
                         }
 
-                        mode = Convert.ToByte(shange.Substring(535, 1));
-                        AvrgLevel = Convert.ToByte(shange.Substring(537, 2));
+                        mode = Convert.ToByte(answ.Substring(535, 1));
+                        AvrgLevel = Convert.ToByte(answ.Substring(537, 2));
 
                         // A tank volume of 0 on channel 1 is how a disabled second channel is
                         // represented.
                         Channel2Disable = (fuelTank[1] != 0) ? false : true;
 
                     }
-                    else if ((shange[0] == '$') && (shange[5] == 'd') && (shange[7] == 'r'))
+                    else if ((answ[0] == '$') && (answ[5] == 'd') && (answ[7] == 'r'))
                     {
-                        fuelTank[0] = Convert.ToInt16(shange.Substring(9, 4));
-                        fuelTank[1] = Convert.ToInt16(shange.Substring(14, 4));
-                        fuelAlert[0] = Convert.ToInt16(shange.Substring(19, 4));
-                        fuelAlert[1] = Convert.ToInt16(shange.Substring(24, 4));
+                        fuelTank[0] = Convert.ToInt16(answ.Substring(9, 4));
+                        fuelTank[1] = Convert.ToInt16(answ.Substring(14, 4));
+                        fuelAlert[0] = Convert.ToInt16(answ.Substring(19, 4));
+                        fuelAlert[1] = Convert.ToInt16(answ.Substring(24, 4));
                         for (int i = 0; i < 20; i++)
                         {
-                            cal0[i, 0] = Convert.ToInt16(shange.Substring(29 + i * 12, 5));
-                            cal0[i, 1] = Convert.ToInt16(shange.Substring(35 + i * 12, 5));
+                            cal0[i, 0] = Convert.ToInt16(answ.Substring(29 + i * 12, 5));
+                            cal0[i, 1] = Convert.ToInt16(answ.Substring(35 + i * 12, 5));
                         }
                         for (int i = 0; i < 20; i++)
                         {
-                            cal1[i, 0] = Convert.ToInt16(shange.Substring(269 + i * 12, 5));
-                            cal1[i, 1] = Convert.ToInt16(shange.Substring(275 + i * 12, 5));
+                            cal1[i, 0] = Convert.ToInt16(answ.Substring(269 + i * 12, 5));
+                            cal1[i, 1] = Convert.ToInt16(answ.Substring(275 + i * 12, 5));
                         }
 
-                        mode = Convert.ToByte(shange.Substring(509, 1));
-                        AvrgLevel = Convert.ToByte(shange.Substring(511, 2));
-                        Addrs[0] = Convert.ToInt16(shange.Substring(514, 3));
-                        Addrs[1] = Convert.ToInt16(shange.Substring(518, 3));
+                        mode = Convert.ToByte(answ.Substring(509, 1));
+                        AvrgLevel = Convert.ToByte(answ.Substring(511, 2));
+                        Addrs[0] = Convert.ToInt16(answ.Substring(514, 3));
+                        Addrs[1] = Convert.ToInt16(answ.Substring(518, 3));
                         // Addresses and the temperature source follow the average at fixed
                         // columns. A reply that is too short throws an exception, which is
                         // reported as failure.
-                        TempSource = Convert.ToInt16(shange.Substring(522, 1));
+                        TempSource = Convert.ToInt16(answ.Substring(522, 1));
 
                         Channel2Disable = (fuelTank[1] != 0) ? false : true;
                     }

@@ -554,10 +554,10 @@ namespace SeldeRo
             XmlDocument default_file;
 
             default_file = new XmlDocument();
-            String appPath = Path.GetDirectoryName(Application.ExecutablePath) + "/kar-fli-afd-default.fli";
-            if (File.Exists(appPath))
+            String defaultFilePath = Path.GetDirectoryName(Application.ExecutablePath) + "/kar-fli-afd-default.fli";
+            if (File.Exists(defaultFilePath))
             {
-                default_file.Load(appPath);
+                default_file.Load(defaultFilePath);
                 loadFromXML(default_file);
             }
             else
@@ -607,59 +607,59 @@ namespace SeldeRo
         public override XmlDocument saveToXML()
         {
             String tempString;
-            XmlDocument defaultcal = new XmlDocument();
-            XmlElement xmlRoot = defaultcal.CreateElement("melmetix-fli");
+            XmlDocument document = new XmlDocument();
+            XmlElement xmlRoot = document.CreateElement("melmetix-fli");
 
-            XmlAttribute xmlMode = defaultcal.CreateAttribute("Mode");
+            XmlAttribute xmlMode = document.CreateAttribute("Mode");
             xmlMode.Value = mode.ToString();
 
-            XmlAttribute xmlSaveMode = defaultcal.CreateAttribute("SaveMode");
+            XmlAttribute xmlSaveMode = document.CreateAttribute("SaveMode");
             xmlSaveMode.Value = savemode.ToString();
 
-            XmlAttribute xmlDiffMode = defaultcal.CreateAttribute("DiffMode");
+            XmlAttribute xmlDiffMode = document.CreateAttribute("DiffMode");
             xmlDiffMode.Value = diffMode.ToString();
 
-            XmlAttribute xmlAvrg = defaultcal.CreateAttribute("AvrgLevel");
+            XmlAttribute xmlAvrg = document.CreateAttribute("AvrgLevel");
             xmlAvrg.Value = AvrgLevel.ToString();
 
-            XmlAttribute xmlSource = defaultcal.CreateAttribute("TempSource");
+            XmlAttribute xmlSource = document.CreateAttribute("TempSource");
             xmlSource.Value = TempSource.ToString();
 
-            XmlAttribute xmlDisabled = defaultcal.CreateAttribute("Channel2_Disable");
+            XmlAttribute xmlDisabled = document.CreateAttribute("Channel2_Disable");
             xmlDisabled.Value = Channel2Disable.ToString();
 
             for ( int channel = 0; channel < 2; channel++ )
             {
-                XmlElement channelRoot = defaultcal.CreateElement("Channel-" + channel.ToString());
+                XmlElement channelRoot = document.CreateElement("Channel-" + channel.ToString());
 
-                XmlAttribute xmlFuelTank = defaultcal.CreateAttribute("FuelTank");
+                XmlAttribute xmlFuelTank = document.CreateAttribute("FuelTank");
                 xmlFuelTank.Value = fuelTank[channel].ToString();
                 channelRoot.Attributes.Append(xmlFuelTank);
 
-                XmlAttribute xmlFuelAlert = defaultcal.CreateAttribute("FuelAlert");
+                XmlAttribute xmlFuelAlert = document.CreateAttribute("FuelAlert");
                 xmlFuelAlert.Value = fuelAlert[channel].ToString();
                 channelRoot.Attributes.Append(xmlFuelAlert);
 
-                XmlAttribute xmlAddress = defaultcal.CreateAttribute("Address");
+                XmlAttribute xmlAddress = document.CreateAttribute("Address");
                 xmlAddress.Value = Addrs[channel].ToString();
                 channelRoot.Attributes.Append(xmlAddress);
 
-                XmlAttribute xmlKoefAnal = defaultcal.CreateAttribute("KoefAnal");
+                XmlAttribute xmlKoefAnal = document.CreateAttribute("KoefAnal");
                 xmlKoefAnal.Value = koef_anal[channel].ToString();
                 channelRoot.Attributes.Append(xmlKoefAnal);
 
-                XmlAttribute xmlKoefFreq = defaultcal.CreateAttribute("KoefFreq");
+                XmlAttribute xmlKoefFreq = document.CreateAttribute("KoefFreq");
                 xmlKoefFreq.Value = koef_freq[channel].ToString();
                 channelRoot.Attributes.Append(xmlKoefFreq);
 
                 for (int i = 0; i < calRowsCount; i++)
                 {
-                    XmlElement xmlRow = defaultcal.CreateElement("cal");
-                    XmlAttribute xmlX = defaultcal.CreateAttribute("x");
+                    XmlElement xmlRow = document.CreateElement("cal");
+                    XmlAttribute xmlX = document.CreateAttribute("x");
                     tempString = channel == 0 ? cal0[i, 0].ToString() : cal1[i, 0].ToString();
                     xmlX.Value = tempString;
 
-                    XmlAttribute xmlY = defaultcal.CreateAttribute("y");
+                    XmlAttribute xmlY = document.CreateAttribute("y");
                     tempString = channel == 0 ? cal0[i, 1].ToString() : cal1[i, 1].ToString();
                     xmlY.Value = tempString;
                     xmlRow.Attributes.Append(xmlX);
@@ -678,8 +678,8 @@ namespace SeldeRo
             xmlRoot.Attributes.Append(xmlDisabled);
             xmlRoot.Attributes.Append(xmlDiffMode);
             
-            defaultcal.AppendChild(xmlRoot);
-            return defaultcal;
+            document.AppendChild(xmlRoot);
+            return document;
         }
 
         /// <summary>
@@ -731,8 +731,8 @@ namespace SeldeRo
                     }
                     else if (!String.IsNullOrEmpty(input))
                     {
-                        float value_int = Convert.ToSingle(input);
-                        if (value_int < 0 || value_int > max_input_volt)
+                        float value_float = Convert.ToSingle(input);
+                        if (value_float < 0 || value_float > max_input_volt)
                         {
                             ret.errorText = "Значение напряжения должно быть в диапазоне от 0 до " + max_input_volt.ToString() + " В";
                             ret.haveError = true;

@@ -533,10 +533,10 @@ namespace SeldeRo
                 {
                     if (!String.IsNullOrEmpty(output))
                     {
-                        float fuel = Convert.ToSingle(output);
+                        float value = Convert.ToSingle(output);
                         // The fuel value must be within 0..max_ouput_fuel, and for this device
                         // that is 0..9999.
-                        if (fuel < 0 || fuel > max_ouput_fuel)
+                        if (value < 0 || value > max_ouput_fuel)
                         {
                             error.errorText = "Значение уровня топлива должно быть в диапазоне от 0 до " + max_ouput_fuel.ToString();
                             error.haveError = true;
@@ -557,10 +557,10 @@ namespace SeldeRo
                 {
                     if (!String.IsNullOrEmpty(input))
                     {
-                        int frequency = Convert.ToInt32(input);
+                        int level = Convert.ToInt32(input);
                         // The level must be within 0..max_input_levl, and for this device that is
                         // 0..4096.
-                        if (frequency < 0 || frequency > max_input_levl)
+                        if (level < 0 || level > max_input_levl)
                         {
                             error.errorText = "Значение уровня должно быть в диапазоне от 0 до " + max_input_levl.ToString();
                             error.haveError = true;

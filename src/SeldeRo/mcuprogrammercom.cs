@@ -65,9 +65,9 @@ namespace SeldeRo
             {
                 port.ReadExisting();
                 port.Write("T");
-                byte[] AddressBytes = new byte[1];
-                AddressBytes[0] = mcu.deviceType;
-                port.Write(AddressBytes, 0, 1);
+                byte[] TypeBytes = new byte[1];
+                TypeBytes[0] = mcu.deviceType;
+                port.Write(TypeBytes, 0, 1);
                 
                 while ((port.BytesToRead < 1) && ((timeout = timeout - 1) != 0)) Thread.Sleep(10);
               
