@@ -48,8 +48,8 @@ public class CalTable
         for (int n = 0;n < x1.Length-2;n++)
         {
             // Example: (x 0,y 0), (10,?), (20,100) gives a=5, b=0, predicted 50 at x=10.
-            double a = (double)(y1[n + 2] - y1[n]) / (double)(x1[n + 2] - x1[n]);
-            double b = (double)y1[n] - a * (double)x1[n];
+            double a = (double)(y1[n + 2] - y1[n]) / (x1[n + 2] - x1[n]);
+            double b = y1[n] - a * x1[n];
             // Truncated to int, so Accuracy is in whole volume units. Equal x at n and n+2 divides
             // by zero.
             int calc_val = (int)(a * x1[n + 1] + b);

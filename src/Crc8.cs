@@ -27,12 +27,12 @@ public static class Crc8
                 if (crcFlag == 1) crc = (byte)(poly ^ crc);
 
                 newByte = (byte)((crc >> 1) & 0x7F);
-                crc = (byte)newByte;
+                crc = newByte;
 
                 if (crcFlag == 1) crc = (byte)(crc | 0x80);
                 u_byte = (byte)(u_byte >> 1);
             }
         }
-        return (byte)crc;
+        return crc;
     }
 }

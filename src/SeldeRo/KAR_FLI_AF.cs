@@ -465,7 +465,7 @@ namespace SeldeRo
 
                         // A tank volume of 0 on channel 1 is how a disabled second channel is
                         // represented.
-                        Channel2Disable = (fuelTank[1] != 0) ? false : true;
+                        Channel2Disable = fuelTank[1] == 0;
 
                     }
                     else if ((answ[0] == '$') && (answ[5] == 'd') && (answ[7] == 'r'))
@@ -494,7 +494,7 @@ namespace SeldeRo
                         // reported as failure.
                         TempSource = Convert.ToInt16(answ.Substring(522, 1));
 
-                        Channel2Disable = (fuelTank[1] != 0) ? false : true;
+                        Channel2Disable = fuelTank[1] == 0;
                     }
                     else return true;
                 }

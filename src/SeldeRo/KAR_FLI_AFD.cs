@@ -150,7 +150,7 @@ namespace SeldeRo
         /// </summary>
         public override Boolean GetSettings()
         {
-            bool cal_table_ret = get_cal_table();
+            get_cal_table();
 
 
             var cmd = new byte[65];
@@ -165,9 +165,7 @@ namespace SeldeRo
                 hid_stream.Read(cmd, 0, 64);
 
                 // Unlike getFuel, this CRC check skips byte 0 of the reply.
-                byte reads = Crc8.gen(cmd, 0x01, 0x3f);
-
-                if (reads != 0)
+                if (Crc8.gen(cmd, 0x01, 0x3f) != 0)
                 {
                     return true;
                 }
@@ -195,9 +193,9 @@ namespace SeldeRo
 
                 // Flag byte: bit 0 is Channel2Disable, bits 1-2 are savemode (0..3), and bit 3 is
                 // diffMode. For example, 0x0B gives disabled, savemode 1 and diffMode on.
-                Channel2Disable = Convert.ToBoolean(cmd[0x06] & (byte)0x01);
-                savemode = Convert.ToByte((cmd[0x06] & (byte)0x06)>>1);
-                diffMode = Convert.ToBoolean((cmd[0x06] & (byte)0x08)>>3);
+                Channel2Disable = Convert.ToBoolean(cmd[0x06] & 0x01);
+                savemode = Convert.ToByte((cmd[0x06] & 0x06)>>1);
+                diffMode = Convert.ToBoolean((cmd[0x06] & 0x08)>>3);
                 
 
                 Addrs[0] = cmd[0x07];
@@ -287,9 +285,7 @@ namespace SeldeRo
             }
             catch
             {
-                // This path always returns true.
-                cal_table_ret = false;
-                return !cal_table_ret;
+                return true;
             }
         }
        
@@ -319,10 +315,9 @@ namespace SeldeRo
                         // The reply is read into the same buffer, overwriting the request.
                         hid_stream.Read(cmd, 0, 64);
 
-                        byte req_crc = Crc8.gen(cmd, 0x01, 0x3f);
                         // A CRC mismatch stops all remaining blocks at once. An exception only
                         // marks failure and continues with the next block.
-                        if (req_crc != 0)
+                        if (Crc8.gen(cmd, 0x01, 0x3f) != 0)
                             return false;
 
                         // Rows start at reply byte 3. Each row is 4 bytes: x high, x low, y high,
@@ -364,7 +359,6 @@ namespace SeldeRo
         public override Boolean saveSerialNumber( int number)
         {
             if (!PortOpen) return true;
-            Boolean ret = false;
             var cmd = new byte[65];
             cmd[0x01] = (byte)ControlCodesFLI.SERIAL_NUMBER;
             cmd[0x02] = Convert.ToByte((number & 0xff000000) >> 24);
@@ -376,7 +370,7 @@ namespace SeldeRo
             hid_stream.SetFeature(cmd, 0, 65);
             hid_stream.Read(cmd, 0, 64);
 
-            return ret;
+            return false;
         }
         /// <summary>
         /// Writes the tables first, then the settings. Returns false only when every table block
@@ -551,9 +545,7 @@ namespace SeldeRo
         /// </summary>
         public override Boolean saveDefaultSettings()
         {
-            XmlDocument default_file;
-
-            default_file = new XmlDocument();
+            XmlDocument default_file = new XmlDocument();
             String defaultFilePath = Path.GetDirectoryName(Application.ExecutablePath) + "/kar-fli-afd-default.fli";
             if (File.Exists(defaultFilePath))
             {
@@ -606,7 +598,6 @@ namespace SeldeRo
         /// </summary>
         public override XmlDocument saveToXML()
         {
-            String tempString;
             XmlDocument document = new XmlDocument();
             XmlElement xmlRoot = document.CreateElement("melmetix-fli");
 
@@ -656,12 +647,10 @@ namespace SeldeRo
                 {
                     XmlElement xmlRow = document.CreateElement("cal");
                     XmlAttribute xmlX = document.CreateAttribute("x");
-                    tempString = channel == 0 ? cal0[i, 0].ToString() : cal1[i, 0].ToString();
-                    xmlX.Value = tempString;
+                    xmlX.Value = channel == 0 ? cal0[i, 0].ToString() : cal1[i, 0].ToString();
 
                     XmlAttribute xmlY = document.CreateAttribute("y");
-                    tempString = channel == 0 ? cal0[i, 1].ToString() : cal1[i, 1].ToString();
-                    xmlY.Value = tempString;
+                    xmlY.Value = channel == 0 ? cal0[i, 1].ToString() : cal1[i, 1].ToString();
                     xmlRow.Attributes.Append(xmlX);
                     xmlRow.Attributes.Append(xmlY);
 

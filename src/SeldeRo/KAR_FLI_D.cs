@@ -457,7 +457,7 @@ namespace SeldeRo
                     AvrgLevel = Convert.ToByte(answ.Substring(537, 2));
 
                     // A zero tank size on channel 2 is taken to mean that channel is switched off.
-                    Channel2Disable = fuelTank[1] == 0 ? true : false;
+                    Channel2Disable = fuelTank[1] == 0;
                 }
                 else if (answ[0] == '$' && answ[5] == 'd' && answ[7] == 'r')
                 {
@@ -491,7 +491,7 @@ namespace SeldeRo
                     // The device sends a 0-based source, which is stored 1-based.
                     TempSource = Convert.ToInt16(answ.Substring(522, 1)) + 1;
 
-                    Channel2Disable = fuelTank[1] == 0 ? true : false;
+                    Channel2Disable = fuelTank[1] == 0;
                 }
                 else
                     return true;

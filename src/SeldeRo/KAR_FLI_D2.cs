@@ -352,10 +352,7 @@ namespace SeldeRo
             port.ReadTimeout = 3000;
             port.Read(answer, 0, 12);
 
-            if (answer.Length != 0)
-                return true;
-            else
-                return true;
+            return true;
         }
 
         /// <summary>

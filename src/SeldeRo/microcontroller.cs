@@ -127,8 +127,7 @@ namespace SeldeRo
             int type = getDeviceType(com_port, usb_hid);
             if (type > 0)
             {
-                microcontroller mcu = new microcontroller(type);
-                return mcu;
+                return new microcontroller(type);
             }
 
 

@@ -88,9 +88,8 @@ namespace SeldeRo
 
                         for (int i = 0; i < FI.calRowsCount; i++)
                         {
-                            // The casts truncate, so 12.7 becomes 12.
-                            FI.cal0[i,0] = (int)CT.x[0][i];
-                            FI.cal0[i,1] = (int)CT.y[0][i];
+                            FI.cal0[i,0] = CT.x[0][i];
+                            FI.cal0[i,1] = CT.y[0][i];
 
                             if (AutoTankVolume.Checked && FI.cal0[i, 1] > FI.fuelTank[0]) FI.fuelTank[0] = FI.cal0[i, 1];
                         }
@@ -102,8 +101,8 @@ namespace SeldeRo
 
                         for (int i = 0; i < FI.calRowsCount; i++)
                         {
-                            FI.cal1[i,0] = (int)CT.x[1][i];
-                            FI.cal1[i,1] = (int)CT.y[1][i];
+                            FI.cal1[i,0] = CT.x[1][i];
+                            FI.cal1[i,1] = CT.y[1][i];
 
                             if (AutoTankVolume.Checked && FI.cal1[i, 1] > FI.fuelTank[1]) FI.fuelTank[1] = FI.cal1[i, 1];
                         }
