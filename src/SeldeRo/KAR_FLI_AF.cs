@@ -401,8 +401,8 @@ namespace SeldeRo
             koef_anal[0] = 10.78f;
             koef_anal[1] = 10.78f;
             AvrgLevel = 1;
-            fuelTank[0] = 9999;
-            fuelTank[1] = 9999;
+            fuelTank[0] = max_ouput_fuel;
+            fuelTank[1] = max_ouput_fuel;
             fuelAlert[0] = 1000;
             fuelAlert[1] = 1000;
             mode = 1;

@@ -563,10 +563,10 @@ namespace SeldeRo
                 }
                 // The built-in table maps 0 to 0 in row 0 and 4096 to 4096 in row 1; all other
                 // rows are zero.
-                cal0[1, 0] = 4096;
-                cal0[1, 1] = 4096;
-                cal1[1, 0] = 4096;
-                cal1[1, 1] = 4096;
+                cal0[1, 0] = max_input_levl;
+                cal0[1, 1] = max_input_levl;
+                cal1[1, 0] = max_input_levl;
+                cal1[1, 1] = max_input_levl;
 
                 Addrs[0] = 1;
                 Addrs[1] = 2;
@@ -575,7 +575,7 @@ namespace SeldeRo
 
                 Timeout = 30;
                 AvrgLevel = 10;
-                fuelTank[0] = fuelTank[1] = 9999;
+                fuelTank[0] = fuelTank[1] = max_ouput_fuel;
                 fuelAlert[0] = fuelAlert[1] = 1000;
                 koef_anal[0] = 10.1f;
 

@@ -395,12 +395,12 @@ namespace SeldeRo
 
             // Row 1 is set to (4096, 4096), so with row 0 at (0, 0) the default table maps the
             // level one-to-one across the 0..4096 input range.
-            cal0[1, 0] = 4096; cal0[1, 1] = 4096;
-            cal1[1, 0] = 4096; cal1[1, 1] = 4096;
+            cal0[1, 0] = max_input_levl; cal0[1, 1] = max_input_levl;
+            cal1[1, 0] = max_input_levl; cal1[1, 1] = max_input_levl;
 
             Addrs[0] = 1; Addrs[1] = 2;
             AvrgLevel = 1;
-            fuelTank[0] = fuelTank[1] = 9999;
+            fuelTank[0] = fuelTank[1] = max_ouput_fuel;
             fuelAlert[0] = fuelAlert[1] = 1000;
             mode = 2;
             TempSource = 1;

@@ -311,14 +311,14 @@ namespace SeldeRo
                 cal1[i, 1] = 0;
             }
 
-            cal0[1, 0] = 4096;
-            cal0[1, 1] = 4096;
-            cal1[1, 0] = 4096;
-            cal1[1, 1] = 4096;
+            cal0[1, 0] = max_input_levl;
+            cal0[1, 1] = max_input_levl;
+            cal1[1, 0] = max_input_levl;
+            cal1[1, 1] = max_input_levl;
             Addrs[0] = 1;
             Addrs[1] = 2;
             AvrgLevel = 1;
-            fuelTank[0] = fuelTank[1] = 99999;
+            fuelTank[0] = fuelTank[1] = max_ouput_fuel;
             fuelAlert[0] = fuelAlert[1] = 1000;
             mode = 2;
             TempSource = 1;

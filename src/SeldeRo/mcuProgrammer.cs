@@ -124,7 +124,7 @@ namespace SeldeRo
                 using (StreamReader str = new StreamReader(Application.StartupPath + "\\" + mcu.fw_file_name + ".eep")) text = str.ReadToEnd();
                 string[] lines;
                 Int32 addr = 0;
-                memory eeprom = new memory(mcu.WordsInFlashPage, mcu.ByteInFlashWord, mcu.TotalPagesInFlash, 1);
+                memory eeprom = new memory(mcu.WordsInFlashPage, mcu.ByteInFlashWord, mcu.TotalPagesInFlash, memBlockTypes.EEPROM);
                 
 
                 if (UseEncription)
